@@ -324,7 +324,7 @@ namespace DiagnosticTool
                 lock (keepAliveLock)
                 {
                     // If no StartTracing, check if we can exit now
-                    if (!keepAlive && commandLine.Action != CommandLineAction.Unknown)
+                    if (!keepAlive && commandLine.Action != CommandLineAction.Invalid)
                     {
                         collectingCompleted = true;
                         exitNow = true;

@@ -10,7 +10,6 @@ using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using Galmezo.BusinessLogic;
-using Galmezo.InsightService;
 using CtxUtility;
 using Shared;
 using System;
