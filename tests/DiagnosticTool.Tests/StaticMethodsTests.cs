@@ -3,8 +3,6 @@ using System.IO;
 using System.Reflection;
 using Galmezo.BusinessLogic;
 using Galmezo.Common;
-using Microsoft.Win32;
-using Shared;
 using Xunit;
 
 namespace DiagnosticTool.Tests
@@ -54,31 +52,18 @@ namespace DiagnosticTool.Tests
         {
             Assert.Equal(0, StaticMethods.ConvertStringToTraceLevel(CdfTraceLevel.Level2.ToString()));
 
-            using (var install = new TempFolder())
+            using (new InstalledClient())
             {
-                // A client of version 1.0 (this program's own file version) takes the older mapping.
-                File.Copy(typeof(Tracing).Assembly.Location, Path.Combine(install.Path, "Receiver.exe"));
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryConstants.ClientInstallPath))
-                {
-                    key.SetValue(RegistryConstants.InstallFolder, install.Path);
-                }
-                try
-                {
-                    Assert.Equal(1, StaticMethods.ConvertStringToTraceLevel("Level0"));
-                    Assert.Equal(5, StaticMethods.ConvertStringToTraceLevel("Level1"));
-                    Assert.Equal(16, StaticMethods.ConvertStringToTraceLevel("Level2"));
-                    Assert.Equal(0, StaticMethods.ConvertStringToTraceLevel("Verbose"));
+                Assert.Equal(1, StaticMethods.ConvertStringToTraceLevel("Level0"));
+                Assert.Equal(5, StaticMethods.ConvertStringToTraceLevel("Level1"));
+                Assert.Equal(16, StaticMethods.ConvertStringToTraceLevel("Level2"));
+                Assert.Equal(0, StaticMethods.ConvertStringToTraceLevel("Verbose"));
 
-                    StaticMethods.Init();
-                    Tracing.Instance.SettingsChanged(CdfTraceLevel.Verbose.ToString());
-                    Assert.Equal(16, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
-                    Tracing.Instance.SettingsChanged(CdfTraceLevel.Low.ToString());
-                    Assert.Equal(1, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
-                }
-                finally
-                {
-                    Registry.CurrentUser.DeleteSubKeyTree(RegistryConstants.ClientInstallPath);
-                }
+                StaticMethods.Init();
+                Tracing.Instance.SettingsChanged(CdfTraceLevel.Verbose.ToString());
+                Assert.Equal(16, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
+                Tracing.Instance.SettingsChanged(CdfTraceLevel.Low.ToString());
+                Assert.Equal(1, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
             }
         }
     }
