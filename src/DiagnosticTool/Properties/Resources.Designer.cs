@@ -47,6 +47,24 @@ namespace DiagnosticTool.Properties {
             }
         }
 
+        /// <summary>
+        ///   Looks up a localized resource of type System.IO.UnmanagedMemoryStream similar to System.IO.MemoryStream.
+        /// </summary>
+        internal static System.IO.UnmanagedMemoryStream leftchannel {
+            get {
+                return ResourceManager.GetStream("leftchannel", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized resource of type System.IO.UnmanagedMemoryStream similar to System.IO.MemoryStream.
+        /// </summary>
+        internal static System.IO.UnmanagedMemoryStream rightchannel {
+            get {
+                return ResourceManager.GetStream("rightchannel", resourceCulture);
+            }
+        }
+
         internal static string ToolAlreadyRunningString {
             get {
                 return ResourceManager.GetString("ToolAlreadyRunningString", resourceCulture);

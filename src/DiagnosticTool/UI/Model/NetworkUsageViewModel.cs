@@ -1,5 +1,4 @@
 using Obrotro.Utils;
-using DiagnosticTool.ETWTracer;
 using System.Collections.Generic;
 using System.Windows;
 using Axes = OxyPlot.Axes;

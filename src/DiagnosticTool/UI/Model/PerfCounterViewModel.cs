@@ -1,5 +1,4 @@
 using Obrotro.Utils;
-using DiagnosticTool.ETWTracer;
 using System.Collections.Generic;
 using Axes = OxyPlot.Axes;
 using Series = OxyPlot.Series;

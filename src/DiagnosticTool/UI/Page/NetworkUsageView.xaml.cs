@@ -3,9 +3,7 @@ using System.Windows.Controls;
 
 using OxyPlot;
 using OxyPlot.Series;
-using DiagnosticTool.UI.Event;
 using DiagnosticTool.UI.Model;
-using DiagnosticTool.UI.Perf;
 
 namespace DiagnosticTool.UI.Page
 {

@@ -2,7 +2,6 @@ using Obrotro.Audio;
 using Obrotro.Audio.WASAPI;
 using Obrotro.Audio.WinMM;
 using DiagnosticTool.Properties;
-using DiagnosticTool.Services.HCI.SystemInfo.Audio;
 using System;
 using System.IO;
 using System.Threading;

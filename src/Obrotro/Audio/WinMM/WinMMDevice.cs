@@ -244,7 +244,7 @@ namespace Obrotro.Audio.WinMM
             {
                 // DeviceId is the decimal text of the integer index, so parsing it back to UInt32
                 // recovers the wave device number.
-                var err = WinmmApi.waveInOpen(out hDriver, UInt32.Parse(DeviceId), ref waveformat, IntPtr.Zero, 0, 0);
+                var err = WinmmApi.waveInOpen(ref hDriver, UInt32.Parse(DeviceId), ref waveformat, IntPtr.Zero, 0, 0);
                 if(err != MM_ERROR.MMSYSERR_NOERROR)
                 {
                     bSuccess = false;
@@ -256,7 +256,7 @@ namespace Obrotro.Audio.WinMM
             }
             else if (DeviceType == EDeviceType.Render)
             {
-                var err = WinmmApi.waveOutOpen(out hDriver, UInt32.Parse(DeviceId), ref waveformat, IntPtr.Zero, 0, 0);
+                var err = WinmmApi.waveOutOpen(ref hDriver, UInt32.Parse(DeviceId), ref waveformat, IntPtr.Zero, 0, 0);
                 if (err != MM_ERROR.MMSYSERR_NOERROR)
                 {
                     bSuccess = false;

@@ -21,7 +21,7 @@ namespace Obrotro.Audio.WinMM
         [DllImport("winmm.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern MM_ERROR waveOutGetDevCaps(
             uint deviceId,
-            ref WAVEOUTCAPS pwoc,
+            out WAVEOUTCAPS pwoc,
             uint cbwoc
             );
 
@@ -54,7 +54,7 @@ namespace Obrotro.Audio.WinMM
         [DllImport("winmm.dll")]
         public static extern MM_ERROR waveOutGetVolume(
         IntPtr hwo,
-        ref uint dwVolume
+        out uint dwVolume
         );
 
         [DllImport("winmm.dll")]
@@ -152,7 +152,7 @@ namespace Obrotro.Audio.WinMM
         [DllImport("winmm.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern MM_ERROR waveInGetDevCaps(
             uint deviceId,
-            ref WAVEINCAPS pwic,
+            out WAVEINCAPS pwic,
             uint cbwic
             );
 
