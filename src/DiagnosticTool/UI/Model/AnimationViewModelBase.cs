@@ -89,13 +89,15 @@ namespace DiagnosticTool.UI.Model
 
         /// <summary>
         /// Sets the left axis to the smallest whole number of units, at least two, above the
-        /// highest point in the time window.
+        /// highest point in the time window. The window ends at the newest point, so only its
+        /// start bounds the points (the end went through a DateTime round trip and may fall just
+        /// short of that point).
         /// </summary>
         protected void AdjustYAxis()
         {
             double highest = PlotModel.Series.OfType<Series.LineSeries>()
                 .SelectMany(series => (series.ItemsSource as IEnumerable<DataPoint>) ?? Enumerable.Empty<DataPoint>())
-                .Where(point => point.X >= TimeAxis.Minimum && point.X <= TimeAxis.Maximum)
+                .Where(point => point.X >= TimeAxis.Minimum)
                 .Select(point => point.Y)
                 .DefaultIfEmpty(0)
                 .Max();

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Text;
+using DiagnosticTool.UI.Model;
+using Obrotro.Audio;
+using Obrotro.Audio.WinMM;
+using Xunit;
+
+namespace DiagnosticTool.Tests
+{
+    public class AudioLibraryTests
+    {
+        /// <summary>
+        /// A mono 16-bit 8 kHz wave file (80 samples per envelope point) with a LIST chunk before
+        /// its data.
+        /// </summary>
+        private static string WriteWaveFile(string folder, short[] samples)
+        {
+            string path = Path.Combine(folder, "test.wav");
+            using (var writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+                writer.Write(4 + 24 + 14 + 8 + samples.Length * 2);
+                writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                writer.Write(16);
+                writer.Write((ushort)1);
+                writer.Write((ushort)1);
+                writer.Write(8000);
+                writer.Write(16000);
+                writer.Write((ushort)2);
+                writer.Write((ushort)16);
+                writer.Write(Encoding.ASCII.GetBytes("LIST"));
+                writer.Write(5);
+                writer.Write(Encoding.ASCII.GetBytes("INFOx\0"));
+                writer.Write(Encoding.ASCII.GetBytes("data"));
+                writer.Write(samples.Length * 2);
+                foreach (short sample in samples)
+                {
+                    writer.Write(sample);
+                }
+            }
+            return path;
+        }
+
+        [Fact]
+        public void AWaveFileGivesOnePeakPointPerTenMillisecondsAndTheWindowEndsAtItsLength()
+        {
+            var samples = new short[800];
+            samples[10] = 16384;
+            samples[90] = -32768;
+            using (var temp = new TempFolder())
+            {
+                var model = new WaveformModel(WriteWaveFile(temp.Path, samples));
+
+                Assert.Equal(1, model.NumberChannel);
+                Assert.Equal(8000u, model.WaveFormat.nSamplesPerSec);
+                Assert.Equal(10, model.WaveformLength);
+                Assert.Equal(new[] { 0.5f, 1f, 0f }, new[] { model.WaveformData[0], model.WaveformData[1], model.WaveformData[9] });
+                Assert.Equal(0.1, model.TimeSecond, 5);
+                Assert.Equal(model.TimeSecond, model.ChannelPosition, 5);
+                Assert.Equal(11f, model.ChannelLength);
+            }
+        }
+
+        [Fact]
+        public void AppendingPastTheWindowStartsItAgainWithTheNewData()
+        {
+            var format = new WaveFormat { nChannels = 1, nSamplesPerSec = 8000, nAvgBytesPerSec = 16000, nBlockAlign = 2, wBitsPerSample = 16 };
+            var model = new WaveformModel { ChannelLength = 1 };
+
+            model.AppendWaveform(format, new byte[16000 * 6 / 10]);
+            Assert.Equal(60, model.WaveformLength);
+            Assert.Equal(0.6, model.ChannelPosition, 5);
+
+            byte[] loud = new byte[16000 * 6 / 10];
+            loud[1] = 0x40;
+            model.AppendWaveform(format, loud);
+
+            Assert.Equal(60, model.WaveformLength);
+            Assert.Equal(0.6, model.ChannelPosition, 5);
+            Assert.Equal(0.5f, model.WaveformData[0]);
+        }
+
+        [Fact]
+        public void AStreamWithoutADataChunkIsRejected()
+        {
+            byte[] header = Encoding.ASCII.GetBytes("RIFF\u0004\0\0\0WAVE");
+            var format = new WaveFormat();
+            int length = 0;
+
+            Assert.Throws<EndOfStreamException>(() => new WaveFileStream(new MemoryStream(header)).ReadWaveHeader(ref format, ref length));
+            Assert.Throws<InvalidDataException>(() => new WaveFileStream(new MemoryStream(Encoding.ASCII.GetBytes("RIFX\0\0\0\0WAVE"))).ReadWaveHeader(ref format, ref length));
+        }
+
+        [Fact]
+        public void TheSpeakerTestSoundsAreWaveStreams()
+        {
+            foreach (Stream sound in new[] { Properties.Resources.leftchannel, Properties.Resources.rightchannel })
+            {
+                var format = new WaveFormat();
+                int length = 0;
+                new WaveFileStream(sound).ReadWaveHeader(ref format, ref length);
+                Assert.Equal(2, format.nChannels);
+                Assert.Equal(length, sound.Length - sound.Position);
+            }
+        }
+
+        [Fact]
+        public void PeakValueTakesTheLargestSampleAt8And16BitsOnly()
+        {
+            byte[] sixteenBit = new byte[7];
+            BitConverter.GetBytes((short)16384).CopyTo(sixteenBit, 2);
+            BitConverter.GetBytes((short)-32768).CopyTo(sixteenBit, 4);
+            sixteenBit[6] = 0x7f;
+
+            Assert.Equal(0.5, WinMMBuffer.CalcPeakValue(16, sixteenBit, sixteenBit.Length), 3);
+            Assert.Equal(1.0, WinMMBuffer.CalcPeakValue(16, BitConverter.GetBytes(short.MaxValue), 2), 5);
+            Assert.Equal(2 * ((64 + 128f) / 255 - 0.5), WinMMBuffer.CalcPeakValue(8, new byte[] { 0, 64, 10 }, 3), 5);
+            Assert.Equal(0f, WinMMBuffer.CalcPeakValue(24, new byte[] { 255, 255, 127 }, 3));
+        }
+    }
+}
