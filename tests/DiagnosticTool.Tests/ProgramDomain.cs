@@ -32,8 +32,20 @@ namespace DiagnosticTool.Tests
 
         private static void UseTempFolder()
         {
-            typeof(StaticMethods).GetField("mAppTempDirectory", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, AppDomain.CurrentDomain.GetData("temp"));
+            SetAppTempDirectory((string)AppDomain.CurrentDomain.GetData("temp"));
+        }
+
+        /// <summary>
+        /// Points the tool's temp folder (StaticMethods.AppTempDirectory) in this domain at the
+        /// given folder, which the test host cannot name after an entry assembly; returns the
+        /// folder it had.
+        /// </summary>
+        internal static string SetAppTempDirectory(string folder)
+        {
+            FieldInfo field = typeof(StaticMethods).GetField("mAppTempDirectory", BindingFlags.NonPublic | BindingFlags.Static);
+            string previous = (string)field.GetValue(null);
+            field.SetValue(null, folder);
+            return previous;
         }
     }
 }

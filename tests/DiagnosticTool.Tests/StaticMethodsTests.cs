@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Galmezo.BusinessLogic;
 using Galmezo.Common;
 using Xunit;
@@ -11,13 +10,9 @@ namespace DiagnosticTool.Tests
     {
         private readonly TempFolder appTemp = new TempFolder();
 
-        /// <summary>
-        /// The test host has no entry assembly to name the tool's temp folder after, so the folder
-        /// is set directly.
-        /// </summary>
         public StaticMethodsTests()
         {
-            typeof(StaticMethods).GetField("mAppTempDirectory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, appTemp.Path);
+            ProgramDomain.SetAppTempDirectory(appTemp.Path);
         }
 
         public void Dispose()

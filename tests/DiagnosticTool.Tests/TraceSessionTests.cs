@@ -1,7 +1,5 @@
 using System.IO;
 using System.IO.Compression;
-using System.Reflection;
-using Galmezo.Common;
 using Xunit;
 
 namespace DiagnosticTool.Tests
@@ -81,9 +79,7 @@ namespace DiagnosticTool.Tests
             using (var temp = new TempFolder())
             {
                 string appTemp = Directory.CreateDirectory(Path.Combine(temp.Path, "DiagnosticTool")).FullName;
-                FieldInfo appTempField = typeof(StaticMethods).GetField("mAppTempDirectory", BindingFlags.NonPublic | BindingFlags.Static);
-                object previous = appTempField.GetValue(null);
-                appTempField.SetValue(null, appTemp);
+                string previous = ProgramDomain.SetAppTempDirectory(appTemp);
                 try
                 {
                     using (var windowedCopy = new ControlSingleInstance())
@@ -98,7 +94,7 @@ namespace DiagnosticTool.Tests
                 }
                 finally
                 {
-                    appTempField.SetValue(null, previous);
+                    ProgramDomain.SetAppTempDirectory(previous);
                 }
             }
         }
