@@ -38,7 +38,10 @@ namespace DiagnosticTool.Tests
                 using (ZipArchive zip = ZipFile.OpenRead(bundle))
                 {
                     string Read(string name) => new StreamReader(zip.GetEntry(name).Open()).ReadToEnd();
-                    Assert.Contains("Receiver Version: Not Installed", Read("System/SystemInfo.txt"));
+                    string systemInfo = Read("System/SystemInfo.txt");
+                    Assert.Contains("Receiver Version: Not Installed", systemInfo);
+                    string memTotal = File.ReadLines("/proc/meminfo").First(l => l.StartsWith("MemTotal:")).Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)[1];
+                    Assert.Contains("Total Memory: " + long.Parse(memTotal) / 1024 + " MB", systemInfo);
                     Assert.Contains("<ReceiverVersion>Not Installed</ReceiverVersion>", Read("System/SystemInfo.xml"));
                     Assert.StartsWith("Name,Value", Read("System/SystemInfo.csv"));
                     Assert.Equal("receiver log line", Read("CTXReceiverLogs/receiver.log"));
