@@ -79,7 +79,7 @@ namespace DiagnosticTool
                 {
                     Action = action,
                     LogLevel = (int)(CdfTraceLevel)traceLevelComboBox.SelectedItem,
-                    DestinationPath = outputFolderTextBox.Text,
+                    DestinationPath = string.IsNullOrEmpty(outputFolderTextBox.Text) ? null : outputFolderTextBox.Text,
                 });
             }
             finally

@@ -19,7 +19,15 @@ namespace DiagnosticTool.Tests
         {
             using (var temp = new TempFolder())
             {
-                ProgramDomain.Run(temp.Path, TraceThroughTheWindow);
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(temp.Path, "Desktop"));
+                try
+                {
+                    ProgramDomain.Run(temp.Path, TraceThroughTheWindow);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", null);
+                }
             }
         }
 
@@ -28,7 +36,7 @@ namespace DiagnosticTool.Tests
             string temp = (string)AppDomain.CurrentDomain.GetData("temp");
             string blocker = Path.Combine(temp, "file");
             File.WriteAllText(blocker, string.Empty);
-            string outDir = Path.Combine(temp, "out");
+            string desktop = Path.Combine(temp, "Desktop");
             string statusAfterFailure = null;
             bool stopEnabledWhileTracing = false;
 
@@ -41,7 +49,7 @@ namespace DiagnosticTool.Tests
                     statusAfterFailure = Find<TextBox>(form, "statusTextBox").Text;
 
                     Find<ComboBox>(form, "traceLevelComboBox").SelectedIndex = 2;
-                    Find<TextBox>(form, "outputFolderTextBox").Text = outDir;
+                    Find<TextBox>(form, "outputFolderTextBox").Text = string.Empty;
                     Find<Button>(form, "startTraceButton").PerformClick();
                     stopEnabledWhileTracing = Find<Button>(form, "stopTraceButton").Enabled && !Find<Button>(form, "collectButton").Enabled;
                     Find<Button>(form, "stopTraceButton").PerformClick();
@@ -51,8 +59,8 @@ namespace DiagnosticTool.Tests
 
                 Assert.StartsWith("Failed to save the log file.", statusAfterFailure);
                 Assert.True(stopEnabledWhileTracing);
-                Assert.Equal(outDir, folder);
-                string bundle = Assert.Single(Directory.GetFiles(outDir));
+                Assert.Equal(desktop, folder);
+                string bundle = Assert.Single(Directory.GetFiles(desktop));
                 Assert.Equal("Log file saved at: " + bundle, Find<TextBox>(form, "statusTextBox").Text);
                 using (ZipArchive zip = ZipFile.OpenRead(bundle))
                 {
