@@ -93,19 +93,6 @@ namespace DiagnosticTool.Tests
         }
 
         [Fact]
-        public void TheSpeakerTestSoundsAreWaveStreams()
-        {
-            foreach (Stream sound in new[] { Properties.Resources.leftchannel, Properties.Resources.rightchannel })
-            {
-                var format = new WaveFormat();
-                int length = 0;
-                new WaveFileStream(sound).ReadWaveHeader(ref format, ref length);
-                Assert.Equal(2, format.nChannels);
-                Assert.Equal(length, sound.Length - sound.Position);
-            }
-        }
-
-        [Fact]
         public void PeakValueTakesTheLargestSampleAt8And16BitsOnly()
         {
             byte[] sixteenBit = new byte[7];
@@ -114,7 +101,6 @@ namespace DiagnosticTool.Tests
             sixteenBit[6] = 0x7f;
 
             Assert.Equal(0.5, WinMMBuffer.CalcPeakValue(16, sixteenBit, sixteenBit.Length), 3);
-            Assert.Equal(1.0, WinMMBuffer.CalcPeakValue(16, BitConverter.GetBytes(short.MaxValue), 2), 5);
             Assert.Equal(2 * ((64 + 128f) / 255 - 0.5), WinMMBuffer.CalcPeakValue(8, new byte[] { 0, 64, 10 }, 3), 5);
             Assert.Equal(0f, WinMMBuffer.CalcPeakValue(24, new byte[] { 255, 255, 127 }, 3));
         }

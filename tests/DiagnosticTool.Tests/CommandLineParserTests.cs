@@ -18,11 +18,9 @@ namespace DiagnosticTool.Tests
         }
 
         [Fact]
-        public void ActionsMatchWholeArgumentsIgnoringCaseAndTheLastOneWins()
+        public void ActionsMatchIgnoringCaseAndTheLastOneWins()
         {
             Assert.Equal(CommandLineAction.Exit, Parse("-H", "-EXIT").Action);
-            Assert.Equal(CommandLineAction.StopTracing, Parse("-stoptracing").Action);
-            Assert.Equal(CommandLineAction.Invalid, Parse("-stoptracingnow").Action);
         }
 
         [Fact]

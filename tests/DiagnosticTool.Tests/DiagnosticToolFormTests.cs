@@ -7,22 +7,23 @@ using Xunit;
 namespace DiagnosticTool.Tests
 {
     /// <summary>
-    /// The main window, driven through its own buttons (needs an X display: the README's test
-    /// command runs under xvfb-run).
+    /// The window, started as the program and a host start it and driven through its own buttons
+    /// (needs an X display: the README's test command runs under xvfb-run).
     /// </summary>
     public class DiagnosticToolFormTests
     {
         private static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
 
         [Fact]
-        public void ButtonsShowAFailedSaveThenTraceSaveCloseAndReturnTheFolder()
+        public void TheWindowTracesAtTheChosenLevelSavesOnTheDesktopAndTurnsAwayALaunchMeanwhile()
         {
+            using (new InstalledClient())
             using (var temp = new TempFolder())
             {
                 Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(temp.Path, "Desktop"));
                 try
                 {
-                    ProgramDomain.Run(temp.Path, TraceThroughTheWindow);
+                    ProgramDomain.Run(temp.Path, "DiagnosticTool.exe", TraceThroughTheWindow);
                 }
                 finally
                 {
@@ -31,42 +32,51 @@ namespace DiagnosticTool.Tests
             }
         }
 
-        private static void TraceThroughTheWindow()
+        private static void TraceThroughTheWindow(Form window)
         {
             string temp = (string)AppDomain.CurrentDomain.GetData("temp");
+            string launch = ProgramRun.Run(temp, "-collectexisting", "-showoutput");
+            Assert.Contains("DiagnosticTool is already running.", launch);
+            Assert.DoesNotContain("Collecting existing logs", launch);
+
             string blocker = Path.Combine(temp, "file");
             File.WriteAllText(blocker, string.Empty);
-            string desktop = Path.Combine(temp, "Desktop");
-            string statusAfterFailure = null;
-            bool stopEnabledWhileTracing = false;
+            Find<TextBox>(window, "outputFolderTextBox").Text = Path.Combine(blocker, "out");
+            Find<Button>(window, "collectButton").PerformClick();
+            Assert.StartsWith("Failed to save the log file.", Find<TextBox>(window, "statusTextBox").Text);
 
-            using (var form = new DiagnosticToolForm())
+            Find<ComboBox>(window, "traceLevelComboBox").SelectedIndex = 2;
+            Find<TextBox>(window, "outputFolderTextBox").Text = string.Empty;
+            Find<Button>(window, "startTraceButton").PerformClick();
+            Assert.True(Find<Button>(window, "stopTraceButton").Enabled && !Find<Button>(window, "collectButton").Enabled);
+            Find<Button>(window, "stopTraceButton").PerformClick();
+
+            string bundle = Assert.Single(Directory.GetFiles(Path.Combine(temp, "Desktop")));
+            Assert.Equal("Log file saved at: " + bundle, Find<TextBox>(window, "statusTextBox").Text);
+            using (ZipArchive zip = ZipFile.OpenRead(bundle))
             {
-                form.Shown += (sender, e) =>
-                {
-                    Find<TextBox>(form, "outputFolderTextBox").Text = Path.Combine(blocker, "out");
-                    Find<Button>(form, "collectButton").PerformClick();
-                    statusAfterFailure = Find<TextBox>(form, "statusTextBox").Text;
-
-                    Find<ComboBox>(form, "traceLevelComboBox").SelectedIndex = 2;
-                    Find<TextBox>(form, "outputFolderTextBox").Text = string.Empty;
-                    Find<Button>(form, "startTraceButton").PerformClick();
-                    stopEnabledWhileTracing = Find<Button>(form, "stopTraceButton").Enabled && !Find<Button>(form, "collectButton").Enabled;
-                    Find<Button>(form, "stopTraceButton").PerformClick();
-                };
-
-                string folder = form.ShowDialog(true);
-
-                Assert.StartsWith("Failed to save the log file.", statusAfterFailure);
-                Assert.True(stopEnabledWhileTracing);
-                Assert.Equal(desktop, folder);
-                string bundle = Assert.Single(Directory.GetFiles(desktop));
-                Assert.Equal("Log file saved at: " + bundle, Find<TextBox>(form, "statusTextBox").Text);
-                using (ZipArchive zip = ZipFile.OpenRead(bundle))
-                {
-                    Assert.Contains("Stop: ", new StreamReader(zip.GetEntry("Cdf/RcvrLogs.etl").Open()).ReadToEnd());
-                }
+                string etl = new StreamReader(zip.GetEntry("Cdf/RcvrLogs.etl").Open()).ReadToEnd();
+                Assert.StartsWith("Level: 16", etl);
+                Assert.Contains("Stop: ", etl);
             }
+        }
+
+        [Fact]
+        public void AHostShowsTheWindowAsADialogAndReceivesTheFolderOfTheSavedBundle()
+        {
+            using (var temp = new TempFolder())
+            {
+                string folder = ProgramDomain.Run(temp.Path, Path.GetFileName(typeof(HostProgram).Assembly.Location), CollectIntoOut);
+
+                Assert.Equal(Path.Combine(temp.Path, "out"), folder);
+                Assert.Single(Directory.GetFiles(folder));
+            }
+        }
+
+        private static void CollectIntoOut(Form window)
+        {
+            Find<TextBox>(window, "outputFolderTextBox").Text = Path.Combine((string)AppDomain.CurrentDomain.GetData("temp"), "out");
+            Find<Button>(window, "collectButton").PerformClick();
         }
     }
 }

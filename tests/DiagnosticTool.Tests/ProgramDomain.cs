@@ -1,28 +1,39 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Galmezo.Common;
+using Xunit.Sdk;
 
 namespace DiagnosticTool.Tests
 {
     /// <summary>
-    /// Runs a test inside a separate application domain in which DiagnosticTool.exe has first been
-    /// started (with an argument list that holds no action), so the test runs in the program as it
-    /// starts itself: its entry assembly, folder and settings. The tool's temp folder is the given
-    /// one, readable in the domain as GetData("temp").
+    /// Starts a program in a separate application domain as it is launched: the domain executes
+    /// its exe with no arguments, so that exe is the entry assembly. The tool's temp folder is the
+    /// given one's DiagnosticTool folder, as for a run with TMPDIR set to it, and the given folder
+    /// is readable in the domain as GetData("temp"). Once the program's window is up, the step
+    /// runs on the window's thread, and the window is then closed.
     /// </summary>
     internal static class ProgramDomain
     {
-        internal static void Run(string tempFolder, CrossAppDomainDelegate test)
+        /// <summary>
+        /// Returns the folder that the program handed a host (HostProgram), if any.
+        /// </summary>
+        internal static string Run(string tempFolder, string exe, Action<Form> step)
         {
             string programFolder = AppDomain.CurrentDomain.BaseDirectory;
-            AppDomain domain = AppDomain.CreateDomain("DiagnosticTool", null, new AppDomainSetup { ApplicationBase = programFolder });
+            AppDomain domain = AppDomain.CreateDomain(exe, null, new AppDomainSetup { ApplicationBase = programFolder });
             try
             {
                 domain.SetData("temp", tempFolder);
-                domain.DoCallBack(UseTempFolder);
-                domain.ExecuteAssembly(Path.Combine(programFolder, "DiagnosticTool.exe"), new[] { "-dir=" + tempFolder });
-                domain.DoCallBack(test);
+                domain.SetData("step", step);
+                domain.DoCallBack(RunStepInTheWindow);
+                domain.ExecuteAssembly(Path.Combine(programFolder, exe), new string[0]);
+                if (domain.GetData("failure") is string failure)
+                {
+                    throw new XunitException(failure);
+                }
+                return (string)domain.GetData("folder");
             }
             finally
             {
@@ -30,9 +41,33 @@ namespace DiagnosticTool.Tests
             }
         }
 
-        private static void UseTempFolder()
+        private static void RunStepInTheWindow()
         {
-            SetAppTempDirectory((string)AppDomain.CurrentDomain.GetData("temp"));
+            SetAppTempDirectory(Directory.CreateDirectory(Path.Combine((string)AppDomain.CurrentDomain.GetData("temp"), "DiagnosticTool")).FullName);
+            var step = (Action<Form>)AppDomain.CurrentDomain.GetData("step");
+            EventHandler onIdle = null;
+            onIdle = (sender, e) =>
+            {
+                if (Application.OpenForms.Count == 0)
+                {
+                    return;
+                }
+                Application.Idle -= onIdle;
+                Form window = Application.OpenForms[0];
+                try
+                {
+                    step(window);
+                }
+                catch (Exception ex)
+                {
+                    AppDomain.CurrentDomain.SetData("failure", ex.ToString());
+                }
+                finally
+                {
+                    window.Close();
+                }
+            };
+            Application.Idle += onIdle;
         }
 
         /// <summary>

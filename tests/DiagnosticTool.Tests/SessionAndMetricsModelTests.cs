@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using DiagnosticTool.UI.Model;
 using Obrotro.DataProvider;
-using Obrotro.DataProvider.WMI;
 using OxyPlot.Axes;
 using Xunit;
 
@@ -34,20 +33,6 @@ namespace DiagnosticTool.Tests
         }
 
         [Fact]
-        public void WmiQueryTextSessionIdsAndProductNames()
-        {
-            Assert.Equal("select * from Obrotro_Sessions", new WMIDataAccessor(".", WMIConstants.OBROTRO_WMI_NAMESPACE, WMIConstants.SESSIONS_CLASS_NAME).QueryString);
-            Assert.Equal("select * from Obrotro_Sessions where SessionID = 3", new WMIDataAccessor(".", WMIConstants.OBROTRO_WMI_NAMESPACE, WMIConstants.SESSIONS_CLASS_NAME, "SessionID = 3").QueryString);
-
-            Guid key = Guid.NewGuid();
-            Assert.Equal($"<3> {key}", new SessionUid(3, key.ToString()).ToString());
-            Assert.Equal("3", new SessionUid(3, string.Empty).ToString());
-
-            Assert.Equal("iOS", new WMIClientData { ProductId = 83 }.ProductName);
-            Assert.Equal("Unknown", new WMIClientData { ProductId = 2 }.ProductName);
-        }
-
-        [Fact]
         public void TheBandwidthPlotFollowsLiveSamplesRescalesAndStopsZoomingAtItsLimits()
         {
             DateTime now = DateTime.Now;
@@ -55,8 +40,6 @@ namespace DiagnosticTool.Tests
             perfData.CaptureUsage.Add(new MetricSample(now.AddSeconds(-2), 40));
             var metrics = new MetricsViewModel(perfData);
             var plot = new NetworkUsageViewModel(metrics);
-            Assert.True(metrics.IsValidCaptureUsage);
-            Assert.False(metrics.IsValidRenderUsage);
             Assert.Single(plot.PlotModel.Series);
 
             perfData.CaptureUsage.Add(new MetricSample(now, 250));

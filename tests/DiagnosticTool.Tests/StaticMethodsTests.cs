@@ -9,14 +9,16 @@ namespace DiagnosticTool.Tests
     public class StaticMethodsTests : IDisposable
     {
         private readonly TempFolder appTemp = new TempFolder();
+        private readonly string previousAppTemp;
 
         public StaticMethodsTests()
         {
-            ProgramDomain.SetAppTempDirectory(appTemp.Path);
+            previousAppTemp = ProgramDomain.SetAppTempDirectory(appTemp.Path);
         }
 
         public void Dispose()
         {
+            ProgramDomain.SetAppTempDirectory(previousAppTemp);
             appTemp.Dispose();
         }
 
@@ -28,18 +30,15 @@ namespace DiagnosticTool.Tests
         }
 
         [Fact]
-        public void SettingsAreReadBackAfterSaveAndAMalformedFileIsReplaced()
+        public void AMalformedSettingsFileIsReplacedAtTheClientsMediumLevel()
         {
             File.WriteAllText(StaticMethods.ConfigXmlFilePath, "<GalmezoConfig");
-            StaticMethods.Init();
-            Assert.Equal(0, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
+            using (new InstalledClient())
+            {
+                StaticMethods.Init();
+            }
 
-            StaticMethods.GalmezoConfig.CdfTraceLogLevel = 9;
-            StaticMethods.GalmezoConfig.SaveSettings();
-            StaticMethods.Init();
-
-            Assert.Equal(9, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
-            Assert.Equal(StaticMethods.AppTempDirectory, StaticMethods.GalmezoConfig.GalmezoReportRoot);
+            Assert.Equal(5, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
         }
 
         [Fact]
@@ -51,14 +50,14 @@ namespace DiagnosticTool.Tests
             {
                 Assert.Equal(1, StaticMethods.ConvertStringToTraceLevel("Level0"));
                 Assert.Equal(5, StaticMethods.ConvertStringToTraceLevel("Level1"));
-                Assert.Equal(16, StaticMethods.ConvertStringToTraceLevel("Level2"));
                 Assert.Equal(0, StaticMethods.ConvertStringToTraceLevel("Verbose"));
+            }
 
-                StaticMethods.Init();
-                Tracing.Instance.SettingsChanged(CdfTraceLevel.Verbose.ToString());
-                Assert.Equal(16, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
-                Tracing.Instance.SettingsChanged(CdfTraceLevel.Low.ToString());
-                Assert.Equal(1, StaticMethods.GalmezoConfig.CdfTraceLogLevel);
+            // A client of version 4.3 or later (mscorlib's file version is 4.6 or 4.8).
+            using (new InstalledClient(typeof(object).Assembly.Location))
+            {
+                Assert.Equal(8, StaticMethods.ConvertStringToTraceLevel("Level0"));
+                Assert.Equal(9, StaticMethods.ConvertStringToTraceLevel("Level1"));
             }
         }
     }

@@ -72,31 +72,5 @@ namespace DiagnosticTool.Tests
                 Assert.DoesNotContain("Log file saved at", output);
             }
         }
-
-        [Fact]
-        public void ALaunchWhileAWindowedCopyRunsIsToldTheToolIsAlreadyRunning()
-        {
-            using (var temp = new TempFolder())
-            {
-                string appTemp = Directory.CreateDirectory(Path.Combine(temp.Path, "DiagnosticTool")).FullName;
-                string previous = ProgramDomain.SetAppTempDirectory(appTemp);
-                try
-                {
-                    using (var windowedCopy = new ControlSingleInstance())
-                    {
-                        windowedCopy.IsFirstInstanceUIBased = true;
-
-                        string output = ProgramRun.Run(temp.Path, "-collectexisting", "-showoutput");
-
-                        Assert.Contains("DiagnosticTool is already running.", output);
-                        Assert.DoesNotContain("Collecting existing logs", output);
-                    }
-                }
-                finally
-                {
-                    ProgramDomain.SetAppTempDirectory(previous);
-                }
-            }
-        }
     }
 }
