@@ -7,12 +7,7 @@ namespace CtxUtility
     {
         public static void CopyStream(Stream input, Stream output)
         {
-            byte[] buffer = new byte[81920];
-            int read;
-            while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
-            {
-                output.Write(buffer, 0, read);
-            }
+            input.CopyTo(output);
         }
 
         /// <summary>
