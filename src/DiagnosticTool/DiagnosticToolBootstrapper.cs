@@ -78,11 +78,10 @@ namespace DiagnosticTool
                 {
                     incidentLogHeader = GetIncidentLogHeader();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    // Only the message is kept; the original stack trace and exception type are
-                    // lost when this is rethrown.
-                    throw new Exception(ex.Message);
+                    // Rethrown as it is, so the log below shows its type and stack trace.
+                    throw;
                 }
                 finally
                 {
@@ -130,12 +129,6 @@ namespace DiagnosticTool
                                     {
                                         // Stop the trace session gracefully (don't wait, just signal completion)
                                         Tracing.Instance.StopActiveTrace();
-
-                                        // Set keepAlive to false to allow process exit
-                                        lock (keepAliveLock)
-                                        {
-                                            keepAlive = false;
-                                        }
                                     }
                                     catch (Exception exp)
                                     {
@@ -145,6 +138,16 @@ namespace DiagnosticTool
                                     }
                                     finally
                                     {
+                                        // Environment.Exit skips the outer finally, so its work is
+                                        // done here, before keepAlive lets the main thread go on.
+                                        StaticMethods.Stop();
+                                        IncidentLog.Stop();
+
+                                        // Set keepAlive to false to allow process exit
+                                        lock (keepAliveLock)
+                                        {
+                                            keepAlive = false;
+                                        }
                                         Environment.Exit(0);
                                     }
                                 };
@@ -260,7 +263,8 @@ namespace DiagnosticTool
             }
             finally
             {
-                // Runs on every path, including the early returns. Environment.Exit skips it.
+                // Runs on every path, including the early returns. Environment.Exit skips it, so
+                // the two places that call it do this work first.
                 StaticMethods.Stop();
                 IncidentLog.Stop();
             }
@@ -338,6 +342,8 @@ namespace DiagnosticTool
                     Console.Error.Flush();
                     FreeConsole();
                     consoleAttached = false;
+                    StaticMethods.Stop();
+                    IncidentLog.Stop();
                     Environment.Exit(0);
                 }
             }

@@ -79,6 +79,20 @@ namespace DiagnosticTool.Tests
             Assert.Equal(60, model.WaveformLength);
             Assert.Equal(0.6, model.ChannelPosition, 5);
             Assert.Equal(0.5f, model.WaveformData[0]);
+
+            // 8-bit samples are unsigned around 128, and 441 bytes per point hold 220.5 frames.
+            var eightBitStereo = new WaveFormat { nChannels = 2, nSamplesPerSec = 22050, nAvgBytesPerSec = 44100, nBlockAlign = 2, wBitsPerSample = 8 };
+            byte[] quiet = new byte[44100];
+            for (int i = 0; i < quiet.Length; i++)
+            {
+                quiet[i] = 128;
+            }
+            quiet[1] = 255;
+            var stereo = new WaveformModel { ChannelLength = 1 };
+            stereo.AppendWaveform(eightBitStereo, quiet);
+
+            Assert.Equal(200, stereo.WaveformLength);
+            Assert.Equal(new[] { 0f, 127f / 128 }, new[] { stereo.WaveformData[0], stereo.WaveformData[1] });
         }
 
         [Fact]

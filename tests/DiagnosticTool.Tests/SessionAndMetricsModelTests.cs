@@ -30,6 +30,14 @@ namespace DiagnosticTool.Tests
             Assert.Equal(
                 new[] { "VDA - Supported Data Transport: UDP", "Audio Policy - Audio over UDP: Enabled" },
                 session.SessionItemDependencies.Select(d => d.Configuration + ": " + d.Value));
+
+            var withoutDependencies = new ModelWithPlainSessionItem { Plain = new SessionItem { ItemValue = "On" } };
+            Assert.Null(new PropertySessionItem(TypeDescriptor.GetProperties(withoutDependencies)["Plain"], withoutDependencies, "Basic Info").SessionItemDependencies);
+        }
+
+        private class ModelWithPlainSessionItem : PropertyItemControlModel
+        {
+            public SessionItem Plain { get; set; }
         }
 
         [Fact]

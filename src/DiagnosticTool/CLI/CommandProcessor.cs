@@ -199,22 +199,26 @@ namespace DiagnosticTool.CLI
 
         /// <summary>
         /// Stops logging before collecting so the collected data is complete, then clears the
-        /// session state even if saving failed.
+        /// session state even if stopping, collecting or saving failed.
         /// </summary>
         string StopTracing(string destinationPath)
         {
             ConsoleLogger.Log("Stop tracing...");
-            Tracing.Instance.StartStopLogging();
-            ConsoleLogger.Log("Collecting data to the logs file...");
-            Tracing.Instance.Collect();
-            string savedFilePath = SaveFile(destinationPath);
-            lock (startTracingPathLock)
+            try
             {
-                startTracingDestinationPath = null;
+                Tracing.Instance.StartStopLogging();
+                ConsoleLogger.Log("Collecting data to the logs file...");
+                Tracing.Instance.Collect();
+                return SaveFile(destinationPath);
             }
-            SetTracingActive(false);
-            
-            return savedFilePath;
+            finally
+            {
+                lock (startTracingPathLock)
+                {
+                    startTracingDestinationPath = null;
+                }
+                SetTracingActive(false);
+            }
         }
 
         /// <summary>

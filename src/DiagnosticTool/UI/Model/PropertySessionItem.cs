@@ -26,11 +26,11 @@ namespace DiagnosticTool.UI.Model
         }
 
         /// <summary>
-        /// A session item without a Dependency attribute leaves Dependencies null, so reading
-        /// Length throws here; SessionItemDependencies also stays null when the list is empty.
+        /// A session item without a Dependency attribute, or with an empty list, leaves
+        /// SessionItemDependencies null.
         /// </summary>
         private void SetInstance(PropertyItemControlModel Instance) {
-            if (Dependencies.Length > 0)
+            if (Dependencies?.Length > 0)
             {
                 List<SessionItemDependency> dependencies = new List<SessionItemDependency>();
                 // Each dependency is kept only if the property exists, holds a ConfigItem with a

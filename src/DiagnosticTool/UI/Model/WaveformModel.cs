@@ -226,9 +226,9 @@ namespace DiagnosticTool.UI.Model
         // result: interval max-value
         private float[] TransformWaveData(WaveFormat waveFmt,byte[] waveData)
         {
-            // Bytes per envelope point, e.g. 176,400 bytes per second / 100 = 1764; a trailing
-            // partial point is dropped.
-            var pointBytes = (int)waveFmt.nAvgBytesPerSec / PointNumSampler;
+            // Bytes per envelope point in whole sample frames, e.g. 176,400 bytes per second / 100
+            // = 1764; a trailing partial point is dropped.
+            var pointBytes = (int)waveFmt.nAvgBytesPerSec / PointNumSampler / waveFmt.nBlockAlign * waveFmt.nBlockAlign;
             int blockNum = waveData.Length / pointBytes;
             var length = blockNum * waveFmt.nChannels;
             float[] trans = new float[length];
@@ -248,7 +248,7 @@ namespace DiagnosticTool.UI.Model
                         float waveData2;
                         if (waveFmt.wBitsPerSample == 8)
                         {
-                            waveData2 = waveData[wdatIndex];
+                            waveData2 = waveData[wdatIndex] - 128;
                             wdatIndex++;
                             index++;
                         }
@@ -280,9 +280,9 @@ namespace DiagnosticTool.UI.Model
                         float waveDataLeft, waveDataRight;
                         if (waveFmt.wBitsPerSample == 8)
                         {
-                            waveDataLeft = waveData[wdatIndex];
+                            waveDataLeft = waveData[wdatIndex] - 128;
                             wdatIndex++;
-                            waveDataRight = waveData[wdatIndex];
+                            waveDataRight = waveData[wdatIndex] - 128;
                             wdatIndex++;
                         }
                         else

@@ -33,13 +33,16 @@ namespace DiagnosticTool.UI.Page
         }
 
         /// <summary>
-        /// Clears both panels before rebuilding, so calling this again never leaves duplicate rows.
-        /// A null model or null PropertyModel leaves both tabs empty.
+        /// Clears both panels and the current tab and category before rebuilding, so calling this
+        /// again never leaves duplicate rows. A null model or null PropertyModel leaves both tabs
+        /// empty.
         /// </summary>
         public void ResetDataModel(CamSessionViewModel model)
         {
             PanelSessionCtx.Children.Clear();
             PanelConfiguration.Children.Clear();
+            CurrentTabGroupName = null;
+            CurrentCategory = null;
             this.DataModel = model;
             GC.Collect();
             if (DataModel != null && DataModel.PropertyModel != null)

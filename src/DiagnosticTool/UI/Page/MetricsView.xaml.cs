@@ -42,6 +42,12 @@ namespace DiagnosticTool.UI.Page
             {
                 Initialize();
             }
+            else
+            {
+                /* Rebind both plot views to the new model */
+                ((TabItem)MetricsTabs.Items[0]).Content = _NetworkMetricsView = new NetworkUsageView(DataModel);
+                ((TabItem)MetricsTabs.Items[1]).Content = _AudioMetricsView = new AudioMetricsView(DataModel);
+            }
 
             /* Update performance counter enable/disable status */
             UpdatePerfCounterState();
@@ -109,8 +115,8 @@ namespace DiagnosticTool.UI.Page
         }
 
         /// <summary>
-        /// Runs once. It builds both plot views against the current DataModel, so a later
-        /// ResetDataModel with a new model does not rebind them to it.
+        /// Runs once. It builds both plot views against the current DataModel; a later
+        /// ResetDataModel builds them again for its model.
         /// </summary>
         private void Initialize()
         {

@@ -95,8 +95,10 @@ namespace DiagnosticTool.UI.Page
             }
             catch (Exception e)
             {
-                // Any failure, including a missing or unsupported device, is shown in a modal
-                // dialog instead of propagating.
+                // Any failure, including a missing or unsupported device, closes the sample stream
+                // and is shown in a modal dialog instead of propagating.
+                WaveStream?.Close();
+                WaveStream = null;
                 ShowErrorMessage(e.Message);
                 return;
             }
