@@ -115,7 +115,7 @@ namespace DiagnosticTool.Tests
             sixteenBit[6] = 0x7f;
 
             Assert.Equal(0.5, WinMMBuffer.CalcPeakValue(16, sixteenBit, sixteenBit.Length), 3);
-            Assert.Equal(2 * ((64 + 128f) / 255 - 0.5), WinMMBuffer.CalcPeakValue(8, new byte[] { 0, 64, 10 }, 3), 5);
+            Assert.Equal(1f, WinMMBuffer.CalcPeakValue(8, new byte[] { 128, 255, 10 }, 3), 5);
             Assert.Equal(0f, WinMMBuffer.CalcPeakValue(24, new byte[] { 255, 255, 127 }, 3));
         }
     }

@@ -18,7 +18,12 @@ namespace Obrotro.Audio.WinMM
         private int BufferSize;
         private byte[] WaveBuffer;
         private GCHandle BufferHandle;
-        private WAVEHDR WaveHeader;
+        /// <summary>
+        /// The header lives in a one-element array pinned for the buffer's life, because the driver
+        /// keeps its address while the buffer is queued.
+        /// </summary>
+        private WAVEHDR[] WaveHeaders = new WAVEHDR[1];
+        private ref WAVEHDR WaveHeader => ref this.WaveHeaders[0];
         private GCHandle HeaderHandle;
         private IntPtr UserId;
 
@@ -62,7 +67,7 @@ namespace Obrotro.Audio.WinMM
             this.BufferHandle = GCHandle.Alloc(this.WaveBuffer, GCHandleType.Pinned);
 
             this.WaveHeader = new WAVEHDR();
-            this.HeaderHandle = GCHandle.Alloc(this.WaveHeader, GCHandleType.Pinned);
+            this.HeaderHandle = GCHandle.Alloc(this.WaveHeaders, GCHandleType.Pinned);
 
             this.WaveHeader.lpData = BufferHandle.AddrOfPinnedObject();
             this.WaveHeader.dwBufferLength = (uint)bufferSize;
@@ -199,7 +204,8 @@ namespace Obrotro.Audio.WinMM
 
                 for (int i = 0; i < bufferSize; ++i)
                 {
-                    float curValue = (buffer[i] + 128.0f) / (float)byte.MaxValue;
+                    // Unsigned 8-bit samples map 0..255 onto 0..1, silence (128) at the middle.
+                    float curValue = buffer[i] / (float)byte.MaxValue;
                     maxValue = Math.Max(maxValue, curValue);
                 }
 

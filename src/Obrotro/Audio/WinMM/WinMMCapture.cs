@@ -8,7 +8,7 @@ namespace Obrotro.Audio.WinMM
 
     /// <summary>
     /// Captures from a winmm wave-in device into NumberOfBuffers rotating buffers. Completed
-    /// buffers are handled either on a worker thread woken by an event or inside WaveInCallback,
+    /// buffers are handled on a worker thread, woken by winmm's event or by WaveInCallback,
     /// depending on the constructor flag.
     /// </summary>
     public class WinMMCapture : IAudioCapture
@@ -34,6 +34,8 @@ namespace Obrotro.Audio.WinMM
         private EventWaitHandle WaveEvent;         // wave event (used for callback event)
 
         private EventWaitHandle StopEvent;         // stop event
+
+        private Thread WorkerThread;               // worker thread
 
         private IntPtr WaveInHandle;               // wave-in handle
 
@@ -125,7 +127,7 @@ namespace Obrotro.Audio.WinMM
 
         /// <summary>
         /// callbackEvent true makes winmm signal WaveEvent and the worker thread drain buffers.
-        /// False makes winmm call WaveInCallback on its own thread.
+        /// False makes winmm call WaveInCallback on its own thread, which signals WaveEvent.
         /// </summary>
         public WinMMCapture(bool callbackEvent = false)
         {
@@ -146,12 +148,17 @@ namespace Obrotro.Audio.WinMM
         }
 
         /// <summary>
-        /// Stop only requests a stop, so buffers and the handle are released here directly. Buffers
-        /// are created against WaveInHandle, so they are released while the handle is still open.
+        /// Stop only requests a stop, so the worker, which releases buffers and the handle itself,
+        /// is waited for unless this runs on it. Buffers are created against WaveInHandle, so they
+        /// are released while the handle is still open.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             this.Stop();
+            if (this.WorkerThread != null && this.WorkerThread != Thread.CurrentThread)
+            {
+                this.WorkerThread.Join();
+            }
             DisposeBuffers();
             CloseWaveHandle();
         }
@@ -168,7 +175,7 @@ namespace Obrotro.Audio.WinMM
         {
             InitializeRecording();
 
-            Thread thread = new Thread(new ThreadStart(() =>
+            this.WorkerThread = new Thread(new ThreadStart(() =>
             {
                 try
                 {
@@ -180,13 +187,13 @@ namespace Obrotro.Audio.WinMM
                     PostEndEvent();
                 }
             }));
-            thread.Start();
+            this.WorkerThread.Start();
         }
 
         /// <summary>
         /// Only requests a stop and returns at once. In event mode StopEvent wakes the worker. In
         /// function mode each buffer that comes back while not Running is not requeued, and the
-        /// worker wakes once all of them have returned.
+        /// worker stops on its next wake-up, at the latest once all of them have returned.
         /// </summary>
         public void Stop()
         {
@@ -223,12 +230,12 @@ namespace Obrotro.Audio.WinMM
             uint deviceIndex = uint.Parse(this.AudioDevice.DeviceId);
 
             MM_ERROR mmr;
+            // AutoReset, so several finished buffers can produce one wake-up; the loop therefore
+            // scans every buffer.
+            this.WaveEvent = new EventWaitHandle(false, EventResetMode.AutoReset);
             if (this.CallbackEvent)
             {
                 MM_CALLBACK_TYPE callbackType = MM_CALLBACK_TYPE.CALLBACK_EVENT;
-                // AutoReset, so several finished buffers can produce one wake-up; the loop
-                // therefore scans every buffer.
-                this.WaveEvent = new EventWaitHandle(false, EventResetMode.AutoReset);
 
                 // ref: https://stackoverflow.com/a/10631987
                 mmr = WinmmApi.waveInOpen(
@@ -276,6 +283,7 @@ namespace Obrotro.Audio.WinMM
             mmr = WinmmApi.waveInStart(this.WaveInHandle);
             if (mmr != MM_ERROR.MMSYSERR_NOERROR)
             {
+                FinalizeRecording();
                 throw new Win32ErrorException((int)mmr, "Start wave in failed");
             }
 
@@ -283,8 +291,8 @@ namespace Obrotro.Audio.WinMM
         }
 
         /// <summary>
-        /// Runs once per Start, on the worker thread. It throws if the state is already Stopped or
-        /// the handle is gone.
+        /// Runs once per Start, on the worker thread, or on the caller's when the device does not
+        /// start. It throws if the state is already Stopped or the handle is gone.
         /// </summary>
         private void FinalizeRecording()
         {
@@ -298,6 +306,8 @@ namespace Obrotro.Audio.WinMM
                 throw new InvalidOperationException("Error null wave in handle");
             }
 
+            // Reset returns the buffers still queued before they are unprepared and freed.
+            WinmmApi.waveInReset(this.WaveInHandle);
             DisposeBuffers();
             CloseWaveHandle();
 
@@ -375,14 +385,6 @@ namespace Obrotro.Audio.WinMM
                 }
             }
 
-            // In function mode all buffer work happens in WaveInCallback; this thread only waits
-            // for the stop signal.
-            if (!this.CallbackEvent)
-            {
-                this.StopEvent.WaitOne();
-                return;
-            }
-
             EventWaitHandle[] events = new[] { this.StopEvent, this.WaveEvent };
             while (this.CurrentState == WaveState.Running)
             {
@@ -426,7 +428,7 @@ namespace Obrotro.Audio.WinMM
                         // A buffer that cannot be requeued ends recording.
                         if (!buffer.QueueNextBuffer())
                         {
-                            this.CurrentState = WaveState.Stopped;
+                            this.CurrentState = WaveState.Stopping;
                             break;
                         }
                     }
@@ -453,7 +455,8 @@ namespace Obrotro.Audio.WinMM
         }
 
         /// <summary>
-        /// Runs on a winmm thread. Only WIM_DATA is handled; open and close messages are ignored.
+        /// Runs on a winmm thread, where no wave-in function may be called, so a finished buffer
+        /// only wakes the worker. Only WIM_DATA is handled; open and close messages are ignored.
         /// </summary>
         private void WaveInCallback(IntPtr hwi, uint uMsg, IntPtr dwInstance, IntPtr dwParam1, IntPtr dwParam2)
         {
@@ -462,48 +465,16 @@ namespace Obrotro.Audio.WinMM
 
             try
             {
-                // The header is copied only to read dwUser, the buffer index set when the buffer
-                // was built.
-                WAVEHDR wavehdr = (WAVEHDR)Marshal.PtrToStructure(dwParam1, typeof(WAVEHDR));
-                int index = wavehdr.dwUser.ToInt32();
-
                 if (this.CurrentState != WaveState.Running)
                 {
                     // While stopping, finished buffers are not requeued, so the count drains to
                     // zero.
                     this.NumberOfQueuedBuffer--;
                 }
-                else if (this.WaveInBuffers[index].IsDone)
+                else
                 {
-                    foreach (var buffer in this.WaveInBuffers)
-                    {
-                        byte[] data = buffer.DoneBuffer;
-                        int length = buffer.DoneBufferLength;
-
-                        // notify inner engine
-                        if (length > 0)
-                        {
-                            if (this.SyncContext != null)
-                            {
-                                this.SyncContext.Post(state => this.DataReceived?.Invoke(this, new WaveArrivalEventArgs((byte[])data.Clone())), null);
-                            }
-                            else
-                            {
-                                this.DataReceived?.Invoke(this, new WaveArrivalEventArgs((byte[])data.Clone()));
-                            }
-
-                            // dump wav data (if need)
-                            if (this.WaveWriter != null)
-                            {
-                                this.WaveWriter.Write(data, 0, length);
-                            }
-                        }
-
-                        if (!buffer.QueueNextBuffer())
-                        {
-                            this.NumberOfQueuedBuffer--;
-                        }
-                    }
+                    // The worker hands on and requeues the finished buffer.
+                    this.WaveEvent.Set();
                 }
 
                 if (this.NumberOfQueuedBuffer == 0)
@@ -515,8 +486,8 @@ namespace Obrotro.Audio.WinMM
             catch (Exception)
             {
                 // Exceptions must not escape into the native caller, where they would end the
-                // process. The state is marked stopped and the worker is woken instead.
-                this.CurrentState = WaveState.Stopped;
+                // process. The state is marked stopping and the worker is woken to finalize instead.
+                this.CurrentState = WaveState.Stopping;
                 this.StopEvent.Set();
             }
         }

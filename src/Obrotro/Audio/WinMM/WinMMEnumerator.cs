@@ -55,7 +55,7 @@ namespace Obrotro.Audio.WinMM
                 IntPtr pMessageInput = Marshal.AllocHGlobal(4);
                 // Device id UInt32.MaxValue addresses the wave mapper. The mapper answers
                 // DRVM_MAPPER_PREFERRED_GET with the preferred device index in the first buffer.
-                var err = WinmmApi.waveInMessage(new IntPtr(DefaultInId), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
+                var err = WinmmApi.waveInMessage(new IntPtr(unchecked((int)DefaultInId)), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
                 if(err == MM_ERROR.MMSYSERR_NOERROR)
                 {
                     // The result is an index in the same numbering as EnumerateDevices, so it can
@@ -71,7 +71,7 @@ namespace Obrotro.Audio.WinMM
                 UInt32 defaultOutId = UInt32.MaxValue;
                 IntPtr pMessageOutput = Marshal.AllocHGlobal(4);
                 IntPtr pMessageInput = Marshal.AllocHGlobal(4);
-                var err = WinmmApi.waveOutMessage(new IntPtr(defaultOutId), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
+                var err = WinmmApi.waveOutMessage(new IntPtr(unchecked((int)defaultOutId)), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
                 if (err == MM_ERROR.MMSYSERR_NOERROR)
                 {
                     id = Marshal.ReadInt32(pMessageOutput).ToString();

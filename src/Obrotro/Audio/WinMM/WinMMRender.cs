@@ -35,6 +35,8 @@ namespace Obrotro.Audio.WinMM
 
         private EventWaitHandle StopEvent;         // stop event
 
+        private Thread WorkerThread;               // worker thread
+
         private IntPtr WaveOutHandle;              // wave out handle
 
         private WinMMBuffer[] WaveOutBuffers;      // wave out buffer
@@ -114,7 +116,7 @@ namespace Obrotro.Audio.WinMM
 
         /// <summary>
         /// callbackEvent selects event signalling with a worker loop (true) or WaveOutCallback on a
-        /// winmm thread (false).
+        /// winmm thread waking that loop (false).
         /// </summary>
         public WinMMRender(bool callbackEvent = false)
         {
@@ -138,11 +140,16 @@ namespace Obrotro.Audio.WinMM
         }
 
         /// <summary>
-        /// Buffers are released before the wave-out handle they were created against.
+        /// The worker, which releases buffers and the handle itself, is waited for unless this runs
+        /// on it. Buffers are released before the wave-out handle they were created against.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             this.Stop();
+            if (this.WorkerThread != null && this.WorkerThread != Thread.CurrentThread)
+            {
+                this.WorkerThread.Join();
+            }
             this.DisposeBuffers();
             this.CloseWaveHandle();
         }
@@ -159,7 +166,7 @@ namespace Obrotro.Audio.WinMM
         {
             this.InitializePlaying();
 
-            var thread = new Thread(new ThreadStart(() =>
+            this.WorkerThread = new Thread(new ThreadStart(() =>
                 {
                     try
                     {
@@ -171,12 +178,13 @@ namespace Obrotro.Audio.WinMM
                         this.PostEndEvent();
                     }
                 }));
-            thread.Start();
+            this.WorkerThread.Start();
         }
 
         /// <summary>
-        /// Only requests a stop. In function mode each buffer finishing while not Running is
-        /// disposed, and the worker wakes when the count reaches zero.
+        /// Only requests a stop. In function mode each buffer finishing while not Running is not
+        /// refilled, and the worker stops on its next wake-up, at the latest when the count reaches
+        /// zero.
         /// </summary>
         public void Stop()
         {
@@ -212,10 +220,9 @@ namespace Obrotro.Audio.WinMM
             MM_ERROR mmr;
             // DeviceId must parse as an unsigned device index, or FormatException is thrown.
             uint deviceIndex = uint.Parse(this.AudioDevice.DeviceId);
+            this.WaveEvent = new EventWaitHandle(false, EventResetMode.AutoReset);
             if (this.CallbackEvent)
             {
-                this.WaveEvent = new EventWaitHandle(false, EventResetMode.AutoReset);
-
                 MM_CALLBACK_TYPE callbackType = MM_CALLBACK_TYPE.CALLBACK_EVENT;
                 // ref: https://stackoverflow.com/a/10631987
                 mmr = WinmmApi.waveOutOpen(
@@ -277,6 +284,8 @@ namespace Obrotro.Audio.WinMM
                 throw new InvalidOperationException("Null wave out handle");
             }
 
+            // Reset returns the buffers still queued before they are unprepared and freed.
+            WinmmApi.waveOutReset(this.WaveOutHandle);
             this.DisposeBuffers();
             this.CloseWaveHandle();
 
@@ -351,12 +360,7 @@ namespace Obrotro.Audio.WinMM
                     this.StreamReachEnd = true;
                     break;
                 }
-            }
-
-            if (!this.CallbackEvent)
-            {
-                this.StopEvent.WaitOne();
-                return;
+                this.NumberOfQueuedBuffer++;
             }
 
             EventWaitHandle[] events = new[] { this.StopEvent, this.WaveEvent };
@@ -391,7 +395,7 @@ namespace Obrotro.Audio.WinMM
                             this.PeakValue = WinMMBuffer.CalcPeakValue(_WaveFormat.wBitsPerSample, waveData, waveDataLength);
                         }
 
-                        if (!this.StreamReachEnd && !buffer.QueueNextBuffer())
+                        if (this.StreamReachEnd || !buffer.QueueNextBuffer())
                         {
                             // stream has reach end for now, don't quit playback here, 
                             // we need pause the wave out device after last buffer has been done.
@@ -401,6 +405,11 @@ namespace Obrotro.Audio.WinMM
                         {
                             allBufferDone = false;
                         }
+                    }
+                    else if (buffer.InQueue)
+                    {
+                        // still playing
+                        allBufferDone = false;
                     }
                 }
 
@@ -433,7 +442,8 @@ namespace Obrotro.Audio.WinMM
         }
 
         /// <summary>
-        /// Runs on a winmm thread. Only WOM_DONE is handled.
+        /// Runs on a winmm thread, where no wave-out function may be called, so a finished buffer
+        /// only wakes the worker. Only WOM_DONE is handled.
         /// </summary>
         private void WaveOutCallback(IntPtr hwi, uint uMsg, IntPtr dwInstance, IntPtr dwParam1, IntPtr dwParam2)
         {
@@ -442,33 +452,16 @@ namespace Obrotro.Audio.WinMM
 
             try
             {
-                WAVEHDR wavehdr = (WAVEHDR)Marshal.PtrToStructure(dwParam1, typeof(WAVEHDR));
-                int index = wavehdr.dwUser.ToInt32();
-
                 if (this.CurrentState != WaveState.Running)
                 {
-                    // While stopping, finished buffers are released and their slots cleared;
-                    // DisposeBuffers skips null slots.
-                    this.WaveOutBuffers[index].Dispose();
-                    this.WaveOutBuffers[index] = null;
-
+                    // While stopping, finished buffers are not refilled; FinalizePlaying releases
+                    // them.
                     this.NumberOfQueuedBuffer--;
                 }
                 else
                 {
-                    WinMMBuffer buffer = this.WaveOutBuffers[index];
-                    byte[] waveData = buffer.DoneBuffer;
-                    int waveDataLength = buffer.DoneBufferLength;
-
-                    this.PeakValue = WinMMBuffer.CalcPeakValue(_WaveFormat.wBitsPerSample, waveData, waveDataLength);
-
-                    // refill audio buffer
-                    if (!buffer.QueueNextBuffer())
-                    {
-                        // reach the end of stream, release buffer
-                        buffer.Dispose();
-                        this.NumberOfQueuedBuffer--;
-                    }
+                    // The worker takes the peak and refills the finished buffer.
+                    this.WaveEvent.Set();
                 }
 
                 // Wakes the worker blocked in LoopPlayback so it can finalize.

@@ -66,10 +66,11 @@ namespace Obrotro.DataProvider.WMI
 
             var oquery = new ObjectQuery(QueryString);
 
-            var mos = new ManagementObjectSearcher(sco, oquery);
-
-            // The caller owns the returned collection and must dispose it.
-            return mos.Get();
+            using (var mos = new ManagementObjectSearcher(sco, oquery))
+            {
+                // The caller owns the returned collection and must dispose it.
+                return mos.Get();
+            }
         }
     }
 }
