@@ -14,6 +14,7 @@ using CtxUtility;
 using Shared;
 using System;
 using System.Globalization;
+using System.Security;
 using static System.Net.Mime.MediaTypeNames;
 using System.Windows;
 
@@ -737,7 +738,7 @@ namespace Galmezo.Common
             for (int i = 0; (theInfo.screenList != null) && (i < theInfo.screenList.Length); i++)
             {
                 envInfoXML.AppendLine(String.Format("<Display Name=\"{0}\" Primary=\"{1}\" Resolution=\"{2}\" />",
-                    theInfo.screenList[i].Name, theInfo.screenList[i].IsPrimary, String.Format("{0}x{1} ({2}bpp)", theInfo.screenList[i].HorizontalResolution, theInfo.screenList[i].VerticalResolution, theInfo.screenList[i].BitsPerPixel)));
+                    SecurityElement.Escape(theInfo.screenList[i].Name), theInfo.screenList[i].IsPrimary, String.Format("{0}x{1} ({2}bpp)", theInfo.screenList[i].HorizontalResolution, theInfo.screenList[i].VerticalResolution, theInfo.screenList[i].BitsPerPixel)));
             }
             envInfoXML.AppendLine("</Displays>");
 
@@ -745,11 +746,11 @@ namespace Galmezo.Common
             for (int i = 0; (theInfo.networkList != null) && (i < theInfo.networkList.Length); i++)
             {
                 envInfoXML.AppendLine("<NetworkAdapter>");
-                envInfoXML.AppendLine(String.Format("<Type>{0}</Type>", theInfo.networkList[i].Type));
-                envInfoXML.AppendLine(String.Format("<Name>{0}</Name>", theInfo.networkList[i].Name));
-                envInfoXML.AppendLine(String.Format("<Description>{0}</Description>", theInfo.networkList[i].Description));
+                envInfoXML.AppendLine(String.Format("<Type>{0}</Type>", SecurityElement.Escape(theInfo.networkList[i].Type)));
+                envInfoXML.AppendLine(String.Format("<Name>{0}</Name>", SecurityElement.Escape(theInfo.networkList[i].Name)));
+                envInfoXML.AppendLine(String.Format("<Description>{0}</Description>", SecurityElement.Escape(theInfo.networkList[i].Description)));
                 envInfoXML.AppendLine(String.Format("<Speed>{0}</Speed>", theInfo.networkList[i].Speed));
-                envInfoXML.AppendLine(String.Format("<Status>{0}</Status>", theInfo.networkList[i].Status));
+                envInfoXML.AppendLine(String.Format("<Status>{0}</Status>", SecurityElement.Escape(theInfo.networkList[i].Status)));
                 envInfoXML.AppendLine("</NetworkAdapter>");
             }
             envInfoXML.AppendLine("</NetworkAdapters>");
