@@ -275,8 +275,7 @@ namespace Obrotro.Audio.WinMM
             this.WaveInBuffers = new WinMMBuffer[NumberOfBuffers];
             for (int i = 0; i < NumberOfBuffers; ++i)
             {
-                // The buffer index travels as the header's user data so the callback can find its
-                // buffer from dwUser.
+                // The buffer index travels as the header's user data (dwUser).
                 this.WaveInBuffers[i] = new WinMMBuffer(EDeviceType.Capture, this.WaveInHandle, (int)bufferSize, this.WaveWriter, (IntPtr)i);
             }
 

@@ -261,8 +261,7 @@ namespace Obrotro.Audio.WinMM
             this.WaveOutBuffers = new WinMMBuffer[NumberOfBuffers];
             for (int i = 0; i < NumberOfBuffers; ++i)
             {
-                // Each buffer fills itself from WaveReader; its index is carried in dwUser for the
-                // callback.
+                // Each buffer fills itself from WaveReader; its index is carried in dwUser.
                 this.WaveOutBuffers[i] = new WinMMBuffer(EDeviceType.Render, this.WaveOutHandle, (int)bufferSize, this.WaveReader, (IntPtr)i);
             }
 
