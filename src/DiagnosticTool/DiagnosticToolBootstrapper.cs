@@ -78,11 +78,6 @@ namespace DiagnosticTool
                 {
                     incidentLogHeader = GetIncidentLogHeader();
                 }
-                catch (Exception)
-                {
-                    // Rethrown as it is, so the log below shows its type and stack trace.
-                    throw;
-                }
                 finally
                 {
                     // The log is started in finally so the incident log is open even when the
@@ -196,30 +191,30 @@ namespace DiagnosticTool
                         if (onRecevingFileName == null)
                         {
                             Application.SetCompatibleTextRenderingDefault(false);
-                            DiagnosticToolForm diagnoticToolForm = new DiagnosticToolForm();
+                            DiagnosticToolForm diagnosticToolForm = new DiagnosticToolForm();
 
                             // Set up CLI exit handler to properly close the UI form
                             CommandProcessor.OnExit = () =>
                             {
                                 // BeginInvoke moves the close onto the UI thread, because OnExit
                                 // can be raised from another thread.
-                                diagnoticToolForm.BeginInvoke(new Action(diagnoticToolForm.Close));
+                                diagnosticToolForm.BeginInvoke(new Action(diagnosticToolForm.Close));
                             };
 
-                            Application.Run(diagnoticToolForm);
+                            Application.Run(diagnosticToolForm);
                             return;
                         }
 
                         // Show diagnostic tool form and wait for user response (pandemic site scan case)
-                        DiagnosticToolForm diagnoticToolForm1 = new DiagnosticToolForm() { StartPosition = FormStartPosition.CenterParent };
+                        DiagnosticToolForm diagnosticToolDialog = new DiagnosticToolForm() { StartPosition = FormStartPosition.CenterParent };
 
                         // Set up CLI exit handler to properly close the UI form
                         CommandProcessor.OnExit = () =>
                         {
-                            diagnoticToolForm1.BeginInvoke(new Action(diagnoticToolForm1.Close));
+                            diagnosticToolDialog.BeginInvoke(new Action(diagnosticToolDialog.Close));
                         };
 
-                        string scanDirectory = diagnoticToolForm1.ShowDialog(true);
+                        string scanDirectory = diagnosticToolDialog.ShowDialog(true);
                         onRecevingFileName?.Invoke(scanDirectory);
                         return;
                     }
@@ -255,7 +250,7 @@ namespace DiagnosticTool
             }
             catch (Exception exp)
             {
-                IncidentLog.AddException($"{MethodBase.GetCurrentMethod().Name}", exp);
+                IncidentLog.AddException(MethodBase.GetCurrentMethod().Name, exp);
                 // Uses whichever dialog is current, so errors in command-line mode are logged or
                 // suppressed rather than shown in a message box.
                 ConfirmationDialogFactory.Current.Notify("An error occurred while running the diagnostic tool. Details have been logged.");
