@@ -134,7 +134,7 @@ namespace DiagnosticTool.CLI
             var pipeSecurity = new PipeSecurity();
 
             // Deny network users
-            var denyEveryoneRule = new PipeAccessRule(sidNetworkUsers, PipeAccessRights.FullControl, AccessControlType.Deny);
+            var denyNetworkUsersRule = new PipeAccessRule(sidNetworkUsers, PipeAccessRights.FullControl, AccessControlType.Deny);
 
             var allowAccessRule = new PipeAccessRule(
                 sidAuthenticatedUsers,
@@ -149,7 +149,7 @@ namespace DiagnosticTool.CLI
                 AccessControlType.Allow);
 
             pipeSecurity.AddAccessRule(allowAccessRule);
-            pipeSecurity.AddAccessRule(denyEveryoneRule);
+            pipeSecurity.AddAccessRule(denyNetworkUsersRule);
 
             return pipeSecurity;
         }
