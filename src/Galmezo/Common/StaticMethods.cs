@@ -15,8 +15,6 @@ using Shared;
 using System;
 using System.Globalization;
 using System.Security;
-using static System.Net.Mime.MediaTypeNames;
-using System.Windows;
 
 
 
@@ -248,7 +246,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(GalmezoReportDirectory, "Cdf");
+                return Path.Combine(GalmezoReportDirectory, GalmezoConstants.CdfDirName);
             }
         }
 
@@ -264,7 +262,7 @@ namespace Galmezo.Common
                     // cached afterwards. A log over 5 × 1024 × 1024 = 5,242,880 bytes is renamed
                     // to .log.old. Before that, every *.old file in the temp folder is deleted, so
                     // the rename does not collide with an existing file.
-                    if (File.Exists(mLogFilePath) && mLogFileInfo.Length > 5 * (1024 * 1024)) // > 5 MB
+                    if (File.Exists(mLogFilePath) && mLogFileInfo.Length > GalmezoConstants.MaxLogFileSize) // > 5 MB
                     {
                         string[] files = Directory.GetFiles(AppTempDirectory, "*.old");
                         foreach (var item in files)
@@ -283,7 +281,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(AppTempDirectory, "GalmezoConfig.xml");
+                return Path.Combine(AppTempDirectory, GalmezoConstants.SettingXmlFile);
             }
         }
 
@@ -291,7 +289,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(AppTempDirectory, "CdfCollector.exe");
+                return Path.Combine(AppTempDirectory, GalmezoConstants.CdfCollectorExe);
             }
         }
 
@@ -299,7 +297,7 @@ namespace Galmezo.Common
         {
             get
             {
-                return Path.Combine(AppTempDirectory, "CdfCollector.exe.config");
+                return Path.Combine(AppTempDirectory, GalmezoConstants.CdfCollectorExeConfig);
             }
         }
 
@@ -389,7 +387,7 @@ namespace Galmezo.Common
         {
             get
             {
-                string path = Path.Combine(GalmezoDataCollectionPath, "EventLog");
+                string path = Path.Combine(GalmezoDataCollectionPath, GalmezoConstants.EventLogDirName);
                 GalmezoUtility.CreateDirectory(path);
                 return path;
             }
@@ -401,7 +399,7 @@ namespace Galmezo.Common
             {
                 if (string.IsNullOrEmpty(mSystemDataCollectionPath))
                 {
-                    mSystemDataCollectionPath = Path.Combine(GalmezoDataCollectionPath, "System");
+                    mSystemDataCollectionPath = Path.Combine(GalmezoDataCollectionPath, GalmezoConstants.SystemDataDirName);
                     GalmezoUtility.CreateDirectory(mSystemDataCollectionPath);
                 }
 
@@ -577,11 +575,10 @@ namespace Galmezo.Common
 
             if (shouldExtract)
             {
-                Assembly thisExe;
-                thisExe = System.Reflection.Assembly.GetExecutingAssembly();
+                Assembly thisExe = Assembly.GetExecutingAssembly();
 
                 // Get the embedded GalmezoConfig.xml file
-                var resourceName = thisExe.GetManifestResourceNames().FirstOrDefault(rn => rn.CustomEndsWith("GalmezoConfig.xml", StringComparison.Ordinal));
+                var resourceName = thisExe.GetManifestResourceNames().FirstOrDefault(rn => rn.CustomEndsWith(GalmezoConstants.SettingXmlFile, StringComparison.Ordinal));
 
                 using (System.IO.Stream input = thisExe.GetManifestResourceStream(resourceName))
                 using (System.IO.Stream output = File.Create(configXmlFilePath))
