@@ -222,7 +222,7 @@ namespace Obrotro.Audio.WinMM
                 {
                     // Maps -32768..32767 onto 0..1. For example, 32767 gives 65535/65535 = 1, so
                     // the peak is (1 - 0.5) * 2 = 1.
-                    float curValue = ((float)(reader.ReadInt16() + (float)Int16.MaxValue + 1)) / (float)UInt16.MaxValue;
+                    float curValue = (reader.ReadInt16() + (float)Int16.MaxValue + 1) / UInt16.MaxValue;
                     maxValue = Math.Max(maxValue, curValue);
                 }
 

@@ -124,8 +124,8 @@ namespace Obrotro.Audio.WinMM
 
             set
             {
-                // This also rejects NaN? No, NaN fails both comparisons and passes through. Only
-                // values outside [0, 1] are refused here.
+                // Only values outside [0, 1] are refused here; NaN fails both comparisons and
+                // passes through.
                 if(value < 0 || value > 1.0)
                 {
                     throw new ArgumentOutOfRangeException("value", "Volume should be in range of [0.0, 1.0]");

@@ -49,13 +49,12 @@ namespace Obrotro.Audio.WinMM
             string id = "";
             if (deviceType == EDeviceType.Capture)
             {
-                UInt32 DefaultInId = UInt32.MaxValue;
                 // Each buffer is 4 bytes, enough for one 32-bit value written by the driver.
                 IntPtr pMessageOutput = Marshal.AllocHGlobal(4);
                 IntPtr pMessageInput = Marshal.AllocHGlobal(4);
-                // Device id UInt32.MaxValue addresses the wave mapper. The mapper answers
+                // WAVE_MAPPER as the device id addresses the wave mapper. The mapper answers
                 // DRVM_MAPPER_PREFERRED_GET with the preferred device index in the first buffer.
-                var err = WinmmApi.waveInMessage(new IntPtr(unchecked((int)DefaultInId)), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
+                var err = WinmmApi.waveInMessage(new IntPtr(unchecked((int)WinmmApi.WAVE_MAPPER)), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
                 if(err == MM_ERROR.MMSYSERR_NOERROR)
                 {
                     // The result is an index in the same numbering as EnumerateDevices, so it can
@@ -68,10 +67,9 @@ namespace Obrotro.Audio.WinMM
             }
             else if (deviceType == EDeviceType.Render)
             {
-                UInt32 defaultOutId = UInt32.MaxValue;
                 IntPtr pMessageOutput = Marshal.AllocHGlobal(4);
                 IntPtr pMessageInput = Marshal.AllocHGlobal(4);
-                var err = WinmmApi.waveOutMessage(new IntPtr(unchecked((int)defaultOutId)), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
+                var err = WinmmApi.waveOutMessage(new IntPtr(unchecked((int)WinmmApi.WAVE_MAPPER)), MM_DRV_ENUM.DRVM_MAPPER_PREFERRED_GET, pMessageOutput, pMessageInput);
                 if (err == MM_ERROR.MMSYSERR_NOERROR)
                 {
                     id = Marshal.ReadInt32(pMessageOutput).ToString();
