@@ -41,15 +41,13 @@ namespace DiagnosticTool.UI.Model
         /// </summary>
         public FrameworkElement CreatePropertyControl(PropertyItemBase pi, object dataContext)
         {
-            if (pi is PropertySessionItem)
+            if (pi is PropertySessionItem spi)
             {
-                PropertySessionItem spi = (PropertySessionItem)pi;
                 return CreateSessionItemControl(spi, dataContext);
             }
-            if (pi is PropertyConfigItem)
+            if (pi is PropertyConfigItem cpi)
             {
-                PropertyConfigItem spi = (PropertyConfigItem)pi;
-                return CreateConfigItemControl(spi, dataContext);
+                return CreateConfigItemControl(cpi, dataContext);
             }
             return null;
         }
@@ -63,7 +61,7 @@ namespace DiagnosticTool.UI.Model
         /// The label binds to ItemValue and ItemColor on the supplied data context, not on the item
         /// itself, so the context must expose both names.
         /// </summary>
-        private FrameworkElement CreateConfigItemControl(PropertyConfigItem spi, object dataContext)
+        private FrameworkElement CreateConfigItemControl(PropertyConfigItem cpi, object dataContext)
         {
             Grid grid = new Grid();
             Label content = new Label() { DataContext = dataContext };

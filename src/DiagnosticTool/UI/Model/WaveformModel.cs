@@ -26,7 +26,7 @@ namespace DiagnosticTool.UI.Model
         /// <summary>
         /// Points per second per channel, so one envelope point covers 10 ms of audio.
         /// </summary>
-        const int PointNumSampler = 100;
+        const int PointsPerSecond = 100;
 
         public int WaveformLength
         {
@@ -195,7 +195,7 @@ namespace DiagnosticTool.UI.Model
             // = 2200 values.
             if (_WaveformData == null)
             {
-                _WaveformData = new float[(int)_ChannelLength * waveFmt.nChannels * PointNumSampler];
+                _WaveformData = new float[(int)_ChannelLength * waveFmt.nChannels * PointsPerSecond];
                 _WaveformLength = 0;
             }
             if (_WaveformLength + transData.Length > _WaveformData.Length)
@@ -204,7 +204,7 @@ namespace DiagnosticTool.UI.Model
                 ResetWaveform();
                 // Math.Max keeps a chunk longer than the window from overflowing the new buffer,
                 // including when ChannelLength is still 0.
-                _WaveformData = new float[Math.Max((int)_ChannelLength * waveFmt.nChannels * PointNumSampler, transData.Length)];
+                _WaveformData = new float[Math.Max((int)_ChannelLength * waveFmt.nChannels * PointsPerSecond, transData.Length)];
                 // Needed because the null assignment in ResetWaveform does not clear the length.
                 _WaveformLength = 0;
             }
@@ -212,7 +212,7 @@ namespace DiagnosticTool.UI.Model
             transData.CopyTo(_WaveformData, _WaveformLength);
             _WaveformLength += transData.Length;
             // Values per second are channels × 100, so 2200 stereo values give 11 s.
-            ChannelPosition = (double)_WaveformLength / (waveFmt.nChannels * PointNumSampler);
+            ChannelPosition = (double)_WaveformLength / (waveFmt.nChannels * PointsPerSecond);
             // Raised last so listeners see the copied data and updated position.
             AppendWaveformData = transData;
         }
@@ -228,7 +228,7 @@ namespace DiagnosticTool.UI.Model
         {
             // Bytes per envelope point in whole sample frames, e.g. 176,400 bytes per second / 100
             // = 1764; a trailing partial point is dropped.
-            var pointBytes = (int)waveFmt.nAvgBytesPerSec / PointNumSampler / waveFmt.nBlockAlign * waveFmt.nBlockAlign;
+            var pointBytes = (int)waveFmt.nAvgBytesPerSec / PointsPerSecond / waveFmt.nBlockAlign * waveFmt.nBlockAlign;
             int blockNum = waveData.Length / pointBytes;
             var length = blockNum * waveFmt.nChannels;
             float[] trans = new float[length];
@@ -245,22 +245,22 @@ namespace DiagnosticTool.UI.Model
                     int index = 0;
                     while (index < pointBytes)
                     {
-                        float waveData2;
+                        float sample;
                         if (waveFmt.wBitsPerSample == 8)
                         {
-                            waveData2 = waveData[wdatIndex] - 128;
+                            sample = waveData[wdatIndex] - 128;
                             wdatIndex++;
                             index++;
                         }
                         else
                         {
-                            waveData2 = BitConverter.ToInt16(waveData, wdatIndex);
+                            sample = BitConverter.ToInt16(waveData, wdatIndex);
                             wdatIndex += 2;
                             index += 2;
                         }
                         // Comparing squares finds the largest magnitude regardless of sign; the
                         // square root below restores it.
-                        max = Math.Max(max, waveData2 * waveData2);
+                        max = Math.Max(max, sample * sample);
                     }
                     trans[blkInd] = (float)Math.Sqrt(max) / normaliVal;
                 }

@@ -124,17 +124,17 @@ namespace DiagnosticTool.UI.Page
             {
                 /* Add network metrics view */
                 _NetworkMetricsView = new NetworkUsageView(DataModel);
-                TabItem ti = new TabItem() { Header = "Network", Content = _NetworkMetricsView };
-                MetricsTabs.Items.Add(ti);
-                MetricsTabs.SelectedItem = ti;
+                TabItem networkTab = new TabItem() { Header = "Network", Content = _NetworkMetricsView };
+                MetricsTabs.Items.Add(networkTab);
+                MetricsTabs.SelectedItem = networkTab;
                 // Zoom buttons start out reflecting the Network plot because that tab is selected
                 // first.
                 UpdateZoomInOutStatus(_NetworkMetricsView.Model);
 
                 /* Add audio metrics view */
                 _AudioMetricsView = new AudioMetricsView(DataModel);
-                TabItem ti2 = new TabItem() { Header = "Audio", Content = _AudioMetricsView };
-                MetricsTabs.Items.Add(ti2);
+                TabItem audioTab = new TabItem() { Header = "Audio", Content = _AudioMetricsView };
+                MetricsTabs.Items.Add(audioTab);
 
                 MetricsTimer = new DispatcherTimer();
                 MetricsTimer.Tick += UpdatePerfCounter;
